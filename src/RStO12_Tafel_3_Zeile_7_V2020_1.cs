@@ -53,13 +53,6 @@ namespace Subassembly
                         needs = true;
                     }
                 }
-				else
-				{
-					// When the proxy exists but the template is missing, initialization is
-					// skipped, so the method fields stay null and every public call throws a
-					// NullReferenceException.
-					return;
-				}
             }
             
             if (needs)

@@ -67,6 +67,15 @@ namespace Subassembly.Tests
         }
 
         [Fact]
+        public void AProxyWithNoTemplateIsLoadedAsItIs()
+        {
+            Run("Draw");
+            File.Delete(Template);
+
+            Assert.Equal("Draw" + Tokens + "\n", Run("Draw").Output);
+        }
+
+        [Fact]
         public void ATemplateThatDoesNotCompileFailsTheType()
         {
             File.WriteAllText(Template, "not C#");
