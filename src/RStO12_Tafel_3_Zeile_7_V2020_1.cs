@@ -90,7 +90,7 @@ namespace Subassembly
                 // rebuilt.
                 Assembly asm = Assembly.LoadFrom(dllFile);
                 // This name must agree with the namespace in the template and the class name
-                // substituted above, or the lookup throws and is swallowed.
+                // substituted above, or the lookup throws.
                 Type subasmType = asm.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_3_Zeile_7_V2020_1", true);
                 _DrawMethod = subasmType.GetMethod("Draw");
                 _GetLogicalNamesMethod = subasmType.GetMethod("GetLogicalNames");
@@ -100,8 +100,9 @@ namespace Subassembly
 
                 _subassemblyProxy = Activator.CreateInstance(subasmType);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                throw new System.ApplicationException("Failed to load the proxy assembly!", ex);
             }
         }
         
