@@ -3,6 +3,7 @@ namespace Subassembly
     using System;
     using System.CodeDom.Compiler;
     using System.IO;
+    using System.Linq;
     using System.Reflection;
     using System.Windows.Forms;
     
@@ -121,7 +122,7 @@ namespace Subassembly
                     // This escapes the static constructor, so the type fails with a
                     // TypeInitializationException and stays unusable for the rest of the process;
                     // the old proxy has already been deleted.
-                    throw new System.ApplicationException("Failed to compile assembly from source!" + compilerRes.Errors.ToString());
+                    throw new System.ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, compilerRes.Errors.Cast<CompilerError>()));
                 }
             }
         }
