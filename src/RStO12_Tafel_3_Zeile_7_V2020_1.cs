@@ -59,10 +59,9 @@ namespace Subassembly
             if (needs)
             {
                 // Compile a proxy DLL to access the implementation
-                string sourceCodesTemp = File.ReadAllText(templatePath);
                 // The placeholder tokens must match the template exactly; an unmatched token is
                 // left in the source and will usually fail compilation.
-                string sourceCodes = sourceCodesTemp.Replace("%SubassemblyClassName_Proxy%", "RStO12_Tafel_3_Zeile_7_V2020_1");
+                string sourceCodes = File.ReadAllText(templatePath).Replace("%SubassemblyClassName_Proxy%", "RStO12_Tafel_3_Zeile_7_V2020_1");
                 sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "cbb43515fb4840e8a1dfdb16cb4b4bed");
                 sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.0.1361.0");
 			
