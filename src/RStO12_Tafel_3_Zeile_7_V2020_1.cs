@@ -108,7 +108,7 @@ namespace Subassembly
         
         static void CompileCodes(string sourceCodes, string[] assembliesReferenced, string outputDLLPath)
         {
-            // The third argument makes the compiler write the proxy to outputDLLPath on disk
+            // The third argument asks for debug information; the compiler writes the proxy to outputDLLPath on disk
             // rather than keep it only in memory.
             CompilerParameters compilerParam = new CompilerParameters(assembliesReferenced, outputDLLPath, true);
             compilerParam.GenerateExecutable = false;
