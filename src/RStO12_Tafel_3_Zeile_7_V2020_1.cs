@@ -113,9 +113,9 @@ namespace Subassembly
             CompilerParameters compilerParam = new CompilerParameters(assembliesReferenced, outputDLLPath, true);
             compilerParam.GenerateExecutable = false;
 		
-            using(var pd = new Microsoft.CSharp.CSharpCodeProvider())
+            using(var provider = new Microsoft.CSharp.CSharpCodeProvider())
             {
-                var compilerRes = pd.CompileAssemblyFromSource(compilerParam, sourceCodes);
+                var compilerRes = provider.CompileAssemblyFromSource(compilerParam, sourceCodes);
                 if (compilerRes.Errors.HasErrors)
                 {
                     // This escapes the static constructor, so the type fails with a
